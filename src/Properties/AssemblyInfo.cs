@@ -1,3 +1,5 @@
 using System.Runtime.CompilerServices;
+using System.Windows;
 
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 [assembly: InternalsVisibleTo("Evritra.Voice.BubbleNotification.Tests")]
