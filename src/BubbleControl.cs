@@ -824,9 +824,9 @@ namespace Evritra.Voice.BubbleNotification
             Width = RenderSize.Width;
             Height = RenderSize.Height;
 
-            // in case rect is too small for drawing the rounded corners
-            if (Width < 2 * this.CornerRadius + this.ArrowMargin
-                || Height < 2 * this.CornerRadius + this.ArrowMargin)
+            // in case rect is too small for drawing the rounded corners and the arrow
+            if (Width < 2 * this.CornerRadius + this.ArrowMargin + 2 * this.ArrowDimension
+                || Height < 2 * this.CornerRadius + this.ArrowMargin + 2 * this.ArrowDimension)
             {
                 // The fallback is a plain rectangle over the full render size, with neither
                 // rounded corners nor an arrow.
