@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -830,19 +831,19 @@ namespace Evritra.Voice.BubbleNotification
             {
                 // The fallback is a plain rectangle over the full render size, with neither
                 // rounded corners nor an arrow.
-                return Geometry.Parse(string.Format("M 0,0 L {0},0 L {1},{2} L 0,{3} Z", Width, Width, Height, Height));
+                return Geometry.Parse(string.Format(CultureInfo.InvariantCulture, "M 0,0 L {0},0 L {1},{2} L 0,{3} Z", Width, Width, Height, Height));
             }
 
             // common parts
-            Geo0 = string.Format(" q 0,-{0} {1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            Geo0 = string.Format(CultureInfo.InvariantCulture, " q 0,-{0} {1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
             // Each corner is a relative quadratic curve whose control point is the sharp corner.
             // With CornerRadius 10, the top-left piece goes from (0,10) to (10,0), bending toward
             // (0,0). Geo0, Geo1, Geo3 and Geo7 hold the top-left, top-right, bottom-right and
             // bottom-left corners, and each later gets the edge that leaves it clockwise appended.
             // Geo8 holds the starting move.
-            Geo1 = string.Format(" q {0},0 {1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
-            Geo3 = string.Format(" q 0,{0} -{1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
-            Geo7 = string.Format(" q -{0},0 -{1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            Geo1 = string.Format(CultureInfo.InvariantCulture, " q {0},0 {1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            Geo3 = string.Format(CultureInfo.InvariantCulture, " q 0,{0} -{1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            Geo7 = string.Format(CultureInfo.InvariantCulture, " q -{0},0 -{1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
 
             // part0
             switch (Orientation)
@@ -851,15 +852,15 @@ namespace Evritra.Voice.BubbleNotification
                 // the body down by ArrowDimension and a left arrow pushes it right by the same
                 // amount.
                 case ContentAlignment.TopCenter:
-                    Geo8 = string.Format("M 0,{0}", this.ArrowDimension + this.CornerRadius);
+                    Geo8 = string.Format(CultureInfo.InvariantCulture, "M 0,{0}", this.ArrowDimension + this.CornerRadius);
                     break;
                 case ContentAlignment.MiddleLeft:
-                    Geo8 = string.Format("M {0},{1}", this.ArrowDimension , this.CornerRadius);
+                    Geo8 = string.Format(CultureInfo.InvariantCulture, "M {0},{1}", this.ArrowDimension , this.CornerRadius);
                     break;
                 // Null and every alignment other than TopCenter, MiddleLeft and MiddleRight take
                 // the bottom-arrow layout, the same as BottomCenter, in all five switches.
                 default:
-                    Geo8 = string.Format("M 0,{0}", this.CornerRadius);
+                    Geo8 = string.Format(CultureInfo.InvariantCulture, "M 0,{0}", this.CornerRadius);
                     break;
             }
 
@@ -872,22 +873,22 @@ namespace Evritra.Voice.BubbleNotification
                 // lands at x = 30, not 100.
                 case ContentAlignment.TopCenter:
                     Geo0 = Geo0 +
-                        string.Format(" l {0},0", this.ArrowMargin) +
-                        string.Format(" l {0},-{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l {0},{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l {0},0", Width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l {0},0", this.ArrowMargin) +
+                        string.Format(CultureInfo.InvariantCulture, " l {0},-{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l {0},{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l {0},0", Width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
                     break;
                 case ContentAlignment.BottomCenter:
                 default:
                     Geo0 = Geo0 +
-                        string.Format(" l {0},0", Width - 2 * this.CornerRadius);
+                        string.Format(CultureInfo.InvariantCulture, " l {0},0", Width - 2 * this.CornerRadius);
                     break;
                 // Side arrows narrow the body by ArrowDimension, so the top edge is that much
                 // shorter.
                 case ContentAlignment.MiddleLeft:
                 case ContentAlignment.MiddleRight:
                     Geo0 = Geo0 +
-                        string.Format(" l {0},0", Width - 2 * this.CornerRadius - this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l {0},0", Width - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
@@ -899,20 +900,20 @@ namespace Evritra.Voice.BubbleNotification
                 // long.
                 case ContentAlignment.MiddleRight:
                     Geo1 = Geo1 +
-                        string.Format(" l 0,{0}", this.ArrowMargin) +
-                        string.Format(" l {0},{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l -{0},{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l 0,{0}", Height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", this.ArrowMargin) +
+                        string.Format(CultureInfo.InvariantCulture, " l {0},{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", Height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
                     break;
                 case ContentAlignment.MiddleLeft:
                     Geo1 = Geo1 +
-                        string.Format(" l 0,{0}", Height - 2 * this.CornerRadius);
+                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", Height - 2 * this.CornerRadius);
                     break;
                 // Top and bottom arrows take ArrowDimension off the body height, so the side edge
                 // is shorter by that amount.
                 default:
                     Geo1 = Geo1 +
-                        string.Format(" l 0,{0}", Height - 2 * this.CornerRadius - this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", Height - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
@@ -921,7 +922,7 @@ namespace Evritra.Voice.BubbleNotification
             {
                 case ContentAlignment.TopCenter:
                     Geo3 = Geo3 +
-                        string.Format(" l -{0},0", Width - 2 * this.CornerRadius);
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", Width - 2 * this.CornerRadius);
                     break;
                 // The bottom edge is drawn right to left, so the arrow comes last and ArrowMargin
                 // is measured from the bottom-left corner. The tip lands at x = CornerRadius +
@@ -929,15 +930,15 @@ namespace Evritra.Voice.BubbleNotification
                 case ContentAlignment.BottomCenter:
                 default:
                     Geo3 = Geo3 +
-                        string.Format(" l -{0},0", Width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
-                        string.Format(" l -{0},{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l -{0},-{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l -{0},0", this.ArrowMargin);
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", Width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},-{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", this.ArrowMargin);
                     break;
                 case ContentAlignment.MiddleLeft:
                 case ContentAlignment.MiddleRight:
                     Geo3 = Geo3 +
-                        string.Format(" l -{0},0", Width - 2 * this.CornerRadius - this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", Width - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
@@ -949,18 +950,18 @@ namespace Evritra.Voice.BubbleNotification
                 // same height as a right arrow.
                 case ContentAlignment.MiddleLeft:
                     Geo7 = Geo7 +
-                        string.Format(" l 0,-{0}", Height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
-                        string.Format(" l -{0},-{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l {0},-{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(" l 0,-{0}", this.ArrowMargin);
+                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", Height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},-{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l {0},-{1}", this.ArrowDimension, this.ArrowDimension) +
+                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", this.ArrowMargin);
                     break;
                 case ContentAlignment.MiddleRight:
                     Geo7 = Geo7 +
-                        string.Format(" l 0,-{0}", Height - 2 * this.CornerRadius);
+                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", Height - 2 * this.CornerRadius);
                     break;
                 default:
                     Geo7 = Geo7 +
-                        string.Format(" l 0,-{0}", Height - 2 * this.CornerRadius - this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", Height - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
