@@ -526,6 +526,9 @@ namespace Evritra.Voice.BubbleNotification
         protected virtual void OnArrowDimensionChanged(RoutedPropertyChangedEventArgs<double> args)
         {
             RaiseEvent(args);
+            // Same as for ArrowMargin: an override without the base call loses both the event and
+            // the redraw.
+            this.InvalidateVisual(); //重置图像
         }
 
         #endregion
