@@ -178,6 +178,9 @@ namespace Evritra.Voice.BubbleNotification
                     // it.
                     RepositionWindow();
                     Show();
+                    // Start alone keeps a running timer's old deadline, so it is stopped first and
+                    // each show gets the full five minutes.
+                    autoHideTimer.Stop();
                     autoHideTimer.Start();
                 }
             }
