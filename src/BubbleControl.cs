@@ -15,7 +15,7 @@ namespace Evritra.Voice.BubbleNotification
     {
         #region Property
 
-        #region Property - Source
+        #region Property - ImageSource
 
         /// <summary>
         /// Source 路径和资源位置
@@ -369,7 +369,7 @@ namespace Evritra.Voice.BubbleNotification
             DefaultStyleKeyProperty.OverrideMetadata(typeof(BubbleControl), new FrameworkPropertyMetadata(typeof(BubbleControl)));
         }
 
-        #region Routed Event - Source
+        #region Routed Event - ImageSource
 
         public static readonly DependencyProperty ImageSourceProperty;
 
@@ -817,160 +817,155 @@ namespace Evritra.Voice.BubbleNotification
             // Builds the outline clockwise from relative path commands, so the moves must sum to
             // zero to return to the start. The arrow is a triangle with a base of 2 ×
             // ArrowDimension along one edge and a depth of ArrowDimension, and the body is shrunk
-            // by that depth on the arrow's side. Example: with Width 200, Height 100, CornerRadius
+            // by that depth on the arrow's side. Example: with width 200, height 100, CornerRadius
             // 10, ArrowMargin 10, ArrowDimension 10 and the default bottom arrow, the path starts
             // at (0,10), runs along the top to (190,0), down the right side to (200,80), and left
             // along the bottom to (40,90). It then goes down to the tip at (30,100), back up to
             // (20,90), left to (10,90), round the corner to (0,80) and up to (0,10).
-            double Width, Height;
-            string Geo0, Geo1, Geo3, Geo7, Geo8;
+            double width, height;
+            string topEdge, rightEdge, bottomEdge, leftEdge, startMove;
 
-            Width = RenderSize.Width;
-            Height = RenderSize.Height;
+            width = RenderSize.Width;
+            height = RenderSize.Height;
 
             // in case rect is too small for drawing the rounded corners and the arrow
-            if (Width < 2 * this.CornerRadius + this.ArrowMargin + 2 * this.ArrowDimension
-                || Height < 2 * this.CornerRadius + this.ArrowMargin + 2 * this.ArrowDimension)
+            if (width < 2 * this.CornerRadius + this.ArrowMargin + 2 * this.ArrowDimension
+                || height < 2 * this.CornerRadius + this.ArrowMargin + 2 * this.ArrowDimension)
             {
                 // The fallback is a plain rectangle over the full render size, with neither
                 // rounded corners nor an arrow.
-                return Geometry.Parse(string.Format(CultureInfo.InvariantCulture, "M 0,0 L {0},0 L {1},{2} L 0,{3} Z", Width, Width, Height, Height));
+                return Geometry.Parse(string.Format(CultureInfo.InvariantCulture, "M 0,0 L {0},0 L {1},{2} L 0,{3} Z", width, width, height, height));
             }
 
             // common parts
-            Geo0 = string.Format(CultureInfo.InvariantCulture, " q 0,-{0} {1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            topEdge = string.Format(CultureInfo.InvariantCulture, " q 0,-{0} {1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
             // Each corner is a relative quadratic curve whose control point is the sharp corner.
             // With CornerRadius 10, the top-left piece goes from (0,10) to (10,0), bending toward
-            // (0,0). Geo0, Geo1, Geo3 and Geo7 hold the top-left, top-right, bottom-right and
-            // bottom-left corners, and each later gets the edge that leaves it clockwise appended.
-            // Geo8 holds the starting move.
-            Geo1 = string.Format(CultureInfo.InvariantCulture, " q {0},0 {1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
-            Geo3 = string.Format(CultureInfo.InvariantCulture, " q 0,{0} -{1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
-            Geo7 = string.Format(CultureInfo.InvariantCulture, " q -{0},0 -{1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            // (0,0). topEdge, rightEdge, bottomEdge and leftEdge begin with the top-left,
+            // top-right, bottom-right and bottom-left corners, and each later gets the edge that
+            // leaves it clockwise appended. startMove holds the starting move.
+            rightEdge = string.Format(CultureInfo.InvariantCulture, " q {0},0 {1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            bottomEdge = string.Format(CultureInfo.InvariantCulture, " q 0,{0} -{1},{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
+            leftEdge = string.Format(CultureInfo.InvariantCulture, " q -{0},0 -{1},-{2}", this.CornerRadius, this.CornerRadius, this.CornerRadius);
 
-            // part0
             switch (Orientation)
             {
                 // The start point sits just below the body's top-left corner. A top arrow pushes
                 // the body down by ArrowDimension and a left arrow pushes it right by the same
                 // amount.
                 case ContentAlignment.TopCenter:
-                    Geo8 = string.Format(CultureInfo.InvariantCulture, "M 0,{0}", this.ArrowDimension + this.CornerRadius);
+                    startMove = string.Format(CultureInfo.InvariantCulture, "M 0,{0}", this.ArrowDimension + this.CornerRadius);
                     break;
                 case ContentAlignment.MiddleLeft:
-                    Geo8 = string.Format(CultureInfo.InvariantCulture, "M {0},{1}", this.ArrowDimension , this.CornerRadius);
+                    startMove = string.Format(CultureInfo.InvariantCulture, "M {0},{1}", this.ArrowDimension , this.CornerRadius);
                     break;
                 // Null and every alignment other than TopCenter, MiddleLeft and MiddleRight take
                 // the bottom-arrow layout, the same as BottomCenter, in all five switches.
                 default:
-                    Geo8 = string.Format(CultureInfo.InvariantCulture, "M 0,{0}", this.CornerRadius);
+                    startMove = string.Format(CultureInfo.InvariantCulture, "M 0,{0}", this.CornerRadius);
                     break;
             }
 
-            // part1
             switch (Orientation)
             {
                 // The top edge carrying the arrow runs ArrowMargin past the top-left corner, up to
-                // the tip, down again, then the rest, so the whole edge stays Width - 2 ×
+                // the tip, down again, then the rest, so the whole edge stays width - 2 ×
                 // CornerRadius long. The arrow is not centred: with the numbers above, the tip
                 // lands at x = 30, not 100.
                 case ContentAlignment.TopCenter:
-                    Geo0 = Geo0 +
+                    topEdge = topEdge +
                         string.Format(CultureInfo.InvariantCulture, " l {0},0", this.ArrowMargin) +
                         string.Format(CultureInfo.InvariantCulture, " l {0},-{1}", this.ArrowDimension, this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l {0},{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(CultureInfo.InvariantCulture, " l {0},0", Width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l {0},0", width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
                     break;
                 case ContentAlignment.BottomCenter:
                 default:
-                    Geo0 = Geo0 +
-                        string.Format(CultureInfo.InvariantCulture, " l {0},0", Width - 2 * this.CornerRadius);
+                    topEdge = topEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l {0},0", width - 2 * this.CornerRadius);
                     break;
                 // Side arrows narrow the body by ArrowDimension, so the top edge is that much
                 // shorter.
                 case ContentAlignment.MiddleLeft:
                 case ContentAlignment.MiddleRight:
-                    Geo0 = Geo0 +
-                        string.Format(CultureInfo.InvariantCulture, " l {0},0", Width - 2 * this.CornerRadius - this.ArrowDimension);
+                    topEdge = topEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l {0},0", width - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
-            // part2
             switch (Orientation)
             {
                 // The right arrow starts ArrowMargin below the top-right corner and its tip
-                // reaches x = Width. The remainder keeps the whole edge Height - 2 × CornerRadius
+                // reaches x = width. The remainder keeps the whole edge height - 2 × CornerRadius
                 // long.
                 case ContentAlignment.MiddleRight:
-                    Geo1 = Geo1 +
+                    rightEdge = rightEdge +
                         string.Format(CultureInfo.InvariantCulture, " l 0,{0}", this.ArrowMargin) +
                         string.Format(CultureInfo.InvariantCulture, " l {0},{1}", this.ArrowDimension, this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l -{0},{1}", this.ArrowDimension, this.ArrowDimension) +
-                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", Height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
+                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension);
                     break;
                 case ContentAlignment.MiddleLeft:
-                    Geo1 = Geo1 +
-                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", Height - 2 * this.CornerRadius);
+                    rightEdge = rightEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", height - 2 * this.CornerRadius);
                     break;
                 // Top and bottom arrows take ArrowDimension off the body height, so the side edge
                 // is shorter by that amount.
                 default:
-                    Geo1 = Geo1 +
-                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", Height - 2 * this.CornerRadius - this.ArrowDimension);
+                    rightEdge = rightEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l 0,{0}", height - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
-            // part3
             switch (Orientation)
             {
                 case ContentAlignment.TopCenter:
-                    Geo3 = Geo3 +
-                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", Width - 2 * this.CornerRadius);
+                    bottomEdge = bottomEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", width - 2 * this.CornerRadius);
                     break;
                 // The bottom edge is drawn right to left, so the arrow comes last and ArrowMargin
                 // is measured from the bottom-left corner. The tip lands at x = CornerRadius +
                 // ArrowMargin + ArrowDimension, the same x as a top arrow.
                 case ContentAlignment.BottomCenter:
                 default:
-                    Geo3 = Geo3 +
-                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", Width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
+                    bottomEdge = bottomEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", width - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l -{0},{1}", this.ArrowDimension, this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l -{0},-{1}", this.ArrowDimension, this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l -{0},0", this.ArrowMargin);
                     break;
                 case ContentAlignment.MiddleLeft:
                 case ContentAlignment.MiddleRight:
-                    Geo3 = Geo3 +
-                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", Width - 2 * this.CornerRadius - this.ArrowDimension);
+                    bottomEdge = bottomEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l -{0},0", width - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
-            // part4
             switch (Orientation)
             {
                 // The left edge is drawn upward, so ArrowMargin is measured from the top-left
                 // corner. The tip lands at y = CornerRadius + ArrowMargin + ArrowDimension, the
                 // same height as a right arrow.
                 case ContentAlignment.MiddleLeft:
-                    Geo7 = Geo7 +
-                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", Height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
+                    leftEdge = leftEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", height - 2 * this.CornerRadius - this.ArrowMargin - 2 * this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l -{0},-{1}", this.ArrowDimension, this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l {0},-{1}", this.ArrowDimension, this.ArrowDimension) +
                         string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", this.ArrowMargin);
                     break;
                 case ContentAlignment.MiddleRight:
-                    Geo7 = Geo7 +
-                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", Height - 2 * this.CornerRadius);
+                    leftEdge = leftEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", height - 2 * this.CornerRadius);
                     break;
                 default:
-                    Geo7 = Geo7 +
-                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", Height - 2 * this.CornerRadius - this.ArrowDimension);
+                    leftEdge = leftEdge +
+                        string.Format(CultureInfo.InvariantCulture, " l 0,-{0}", height - 2 * this.CornerRadius - this.ArrowDimension);
                     break;
             }
 
             // The pieces must be joined in this order (start, top, right, bottom, left), because
             // each one is relative and begins where the previous one ended.
-            return Geometry.Parse(Geo8 + Geo0 + Geo1 + Geo3 + Geo7);
+            return Geometry.Parse(startMove + topEdge + rightEdge + bottomEdge + leftEdge);
         }
         #endregion
     }
