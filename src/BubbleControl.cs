@@ -502,10 +502,10 @@ namespace Evritra.Voice.BubbleNotification
                 throw new ArgumentException("DepedencyObject is wrong type", "obj");
             }
 
-            double Temp;
+            double value;
             if (baseValue is double)
             {
-                Temp = (double)baseValue;
+                value = (double)baseValue;
             }
             else
             {
@@ -514,7 +514,7 @@ namespace Evritra.Voice.BubbleNotification
             // Negative input is clamped to 0 rather than rejected. The path text puts a minus sign
             // before this value, so a negative one would produce a double sign. Example: setting
             // -5 stores 0, and the changed event reports 0 as the new value.
-            return Math.Max(0d, Temp);
+            return Math.Max(0d, value);
         }
 
         public event RoutedPropertyChangedEventHandler<double> ArrowDimensionChanged
@@ -553,10 +553,10 @@ namespace Evritra.Voice.BubbleNotification
                 throw new ArgumentException("DepedencyObject is wrong type", "obj");
             }
 
-            double Temp;
+            double value;
             if (baseValue is double)
             {
-                Temp = (double)baseValue;
+                value = (double)baseValue;
             }
             else
             {
@@ -564,7 +564,7 @@ namespace Evritra.Voice.BubbleNotification
             }
             // Clamped to 0 for the same reason as ArrowDimension: the path text writes a minus
             // sign before this value.
-            return Math.Max(0d, Temp);
+            return Math.Max(0d, value);
         }
 
         public event RoutedPropertyChangedEventHandler<double> ArrowMarginChanged
@@ -604,10 +604,10 @@ namespace Evritra.Voice.BubbleNotification
                 throw new ArgumentException("DepedencyObject is wrong type", "obj");
             }
 
-            double Temp;
+            double value;
             if (baseValue is double)
             {
-                Temp = (double)baseValue;
+                value = (double)baseValue;
             }
             else
             {
@@ -615,7 +615,7 @@ namespace Evritra.Voice.BubbleNotification
             }
 
             // Clamped to 0; the corner strings write a minus sign before this value.
-            return Math.Max(0d, Temp);
+            return Math.Max(0d, value);
         }
 
         public event RoutedPropertyChangedEventHandler<double> CornerRadiusChanged
@@ -654,10 +654,10 @@ namespace Evritra.Voice.BubbleNotification
                 throw new ArgumentException("DepedencyObject is wrong type", "obj");
             }
 
-            double Temp;
+            double value;
             if (baseValue is double)
             {
-                Temp = (double)baseValue;
+                value = (double)baseValue;
             }
             else
             {
@@ -665,7 +665,7 @@ namespace Evritra.Voice.BubbleNotification
             }
 
             // The floor here is 10, not 0, so setting 4 stores 10.
-            return Math.Max(10d, Temp);
+            return Math.Max(10d, value);
         }
 
         public event RoutedPropertyChangedEventHandler<double> ImageWidthChanged
