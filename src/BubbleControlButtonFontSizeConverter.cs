@@ -15,18 +15,18 @@ namespace Evritra.Voice.BubbleNotification
             {
                 throw new NotImplementedException();
             }
-            double ActualHeight;
+            double height;
 
             if(value is double)
             {
-                ActualHeight = (double)value;
+                height = (double)value;
             }
             else
             {
                 throw new NotImplementedException();
             }
             
-            return ActualHeight * 0.9;
+            return height * 0.9;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

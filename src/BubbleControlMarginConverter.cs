@@ -20,34 +20,34 @@ namespace Evritra.Voice.BubbleNotification
             {
                 throw new NotImplementedException("Target type is not valid!");
             }
-            if (!values.Any((object v) => v is double))
+            if (!values.Any(v => v is double))
             {
                 throw new NotImplementedException("Missing double value (arrow dimension)");
             }
-            if (!values.Any((object v) => v is ContentAlignment))
+            if (!values.Any(v => v is ContentAlignment))
             {
                 throw new NotImplementedException("Missing orientation value!");
             }
             // The first double is the arrow size. Its value is used as is, so zero gives no
             // margin.
-            var arrowMargin = (values.First((object v) => v is double) as double?).Value;
-            var orientation = values.First((object v) => v is ContentAlignment) as ContentAlignment?;
+            var arrowDimension = (double)values.First(v => v is double);
+            var orientation = values.First(v => v is ContentAlignment) as ContentAlignment?;
             Thickness converted;
             switch (orientation)
             {
                 case ContentAlignment.BottomCenter:
                 // A null or unlisted orientation gets the bottom margin, the same as BottomCenter.
                 default:
-                    converted = new Thickness(0, 0, 0, arrowMargin);
+                    converted = new Thickness(0, 0, 0, arrowDimension);
                     break;
                 case ContentAlignment.MiddleLeft:
-                    converted = new Thickness(arrowMargin, 0, 0, 0);
+                    converted = new Thickness(arrowDimension, 0, 0, 0);
                     break;
                 case ContentAlignment.TopCenter:
-                    converted = new Thickness(0, arrowMargin, 0, 0);
+                    converted = new Thickness(0, arrowDimension, 0, 0);
                     break;
                 case ContentAlignment.MiddleRight:
-                    converted = new Thickness(0, 0, arrowMargin, 0);
+                    converted = new Thickness(0, 0, arrowDimension, 0);
                     break;
             }
 
