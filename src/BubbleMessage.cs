@@ -73,6 +73,6 @@ namespace Evritra.Voice.BubbleNotification
             this.Message = text;
         }
 
-        private void OnPropertyChanged(string PropertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(PropertyName));
+        private void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 }
