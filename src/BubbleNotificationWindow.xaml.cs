@@ -35,7 +35,7 @@ namespace Evritra.Voice.BubbleNotification
             // RepositionWindow does nothing until the window is loaded and has a size.
             Activated += (s, e) =>
             {
-                Logger.Instance.Debug(className, "BubbleNotification", $"Activated");
+                Logger.Instance.Debug(className, "BubbleNotification", "Activated");
                 RepositionWindow();
             };
             DpiChanged += (s, e) =>
@@ -53,7 +53,7 @@ namespace Evritra.Voice.BubbleNotification
             };
             Loaded += (s, e) =>
             {
-                Logger.Instance.Debug(className, "BubbleNotification", $"Loaded");
+                Logger.Instance.Debug(className, "BubbleNotification", "Loaded");
                 RepositionWindow();
             };
             SizeChanged += (s, e) =>
@@ -109,12 +109,12 @@ namespace Evritra.Voice.BubbleNotification
                         popupLeft = ((x + width / 2) / scale - margins);
                         break;
                     case Taskbar.Edge.Top:
-                        popupTop = (((y + bubble.TargetLocation.Height) / scale));
+                        popupTop = (((y + height) / scale));
                         popupLeft = ((x + width / 2) / scale - margins);
                         break;
                     case Taskbar.Edge.Left:
                         popupTop = ((y + height / 2) / scale - margins);
-                        popupLeft = ((x + bubble.TargetLocation.Width) / scale);
+                        popupLeft = ((x + width) / scale);
                         break;
                     case Taskbar.Edge.Right:
                         popupTop = ((y + height / 2) / scale - margins);
@@ -191,7 +191,7 @@ namespace Evritra.Voice.BubbleNotification
             }
             else
             {
-                Logger.Instance.Debug(className, "ShowBubble", $"Invoke ShowBubbleAction");
+                Logger.Instance.Debug(className, "ShowBubble", "Invoke ShowBubbleAction");
                 Dispatcher.Invoke(ShowBubbleAction);
             }
         }
@@ -207,7 +207,7 @@ namespace Evritra.Voice.BubbleNotification
 
         public void HideBubble()
         {
-            void hideBubbleAction()
+            void HideBubbleAction()
             {
                 Logger.Instance.Debug(className, "HideBubble", "BubbleNotification: Hiding");
                 Hide();
@@ -215,11 +215,11 @@ namespace Evritra.Voice.BubbleNotification
 
             if (Dispatcher.CheckAccess())
             {
-                hideBubbleAction();
+                HideBubbleAction();
             }
             else
             {
-                Dispatcher.Invoke(hideBubbleAction);
+                Dispatcher.Invoke(HideBubbleAction);
             }
         }
 
@@ -248,7 +248,7 @@ namespace Evritra.Voice.BubbleNotification
             Logger.Instance.Debug(className, "SubmitTryItNow_Click", "Try it now button clicked!");
             if (DataContext is BubbleMessage bubble)
             {
-                TryNow?.Invoke(this, bubble?.Message);
+                TryNow?.Invoke(this, bubble.Message);
             }
             Hide();
         }
